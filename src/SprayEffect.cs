@@ -1,7 +1,6 @@
 using System.Linq;
 using NLua;
 using System.IO;
-using HWShaderManifest;
 using System.ComponentModel;
 using System.Drawing.Design;
 using System.Windows.Forms;
